@@ -50,7 +50,7 @@ namespace DormeZa {
             SIM_EXE_PATH =
                 Application.ExecutablePath.Substring(
                     0,
-                    Application.ExecutablePath.LastIndexOf('\\')
+                    Application.ExecutablePath.LastIndexOf(Path.DirectorySeparatorChar)
                 );
 
 
