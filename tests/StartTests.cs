@@ -145,6 +145,14 @@ namespace DormeZa.Tests
         }
 
         [Test]
+        public void VersionsComeFromTheWorkstationThroughTeleXEQ()
+        {
+            App.UseProgramFolder(App.Stubs);
+            Assert.AreEqual("Accounting: 9.5.1; Estimating: none", App.Call(App.SIM, "getSTOversionsOnTarget", "ACCT01"));
+            Assert.AreEqual("Accounting: none; Estimating: none", App.Call(App.SIM, "getSTOversionsOnTarget", "ACCT02"));
+        }
+
+        [Test]
         public void LoadersWriteDefaultsAndDropTheBlankTemplateRow()
         {
             string folder = App.NewFolder("bin");
