@@ -160,7 +160,7 @@ namespace DormeZa
 			Report(string.Format("downloading {0}", pkgName));
 
 			// Quotes are stripped so a value cannot close its quoted argument early.
-			var wgetArgs = string.Format("\"{0}/{1}\" -P \"{2}\\CACHE\"",
+			var wgetArgs = string.Format("\"{0}/{1}\" -P \"{2}\\Cache\"",
 				(_PackageWebsite ?? "").Replace("\"", ""),
 				(pkgName ?? "").Replace("\"", ""),
 				(_CachePath ?? "").Replace("\"", ""));
@@ -197,8 +197,8 @@ namespace DormeZa
 
 			int exitValue = pr.ExitCode;
 
-			var workingFile    = string.Format("{0}\\CACHE\\{1}", _CachePath, pkgName);
-			// When CACHE already holds the package, wget saves the new copy with a ".1" suffix;
+			var workingFile    = string.Format("{0}\\Cache\\{1}", _CachePath, pkgName);
+			// When Cache already holds the package, wget saves the new copy with a ".1" suffix;
 			// without one, the download went straight to workingFile.
 			var downloadedFile = workingFile + ".1";
 

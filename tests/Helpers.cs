@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -39,6 +40,24 @@ namespace DormeZa.Tests
         public static void Click(object form, string handler)
         {
             Call(form, handler, form, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Clicks a window's Delete, which takes the ticked rows out of its grid. Mono's grid
+        /// then leaves their rows in the bound table (and shows the table's last rows gone),
+        /// where .NET's deletes them: so does this.
+        /// </summary>
+        public static void Delete(Form form, DataGridView grid)
+        {
+            DataRowView[] ticked = grid.Rows.Cast<DataGridViewRow>()
+                .Where(r => !r.IsNewRow && !(bool)Call(SIM, "isNull_EmptyString_or_False", r.Cells["Selected"].Value))
+                .Select(r => (DataRowView)r.DataBoundItem).ToArray();
+            int rows = grid.Rows.Count;
+            Assert.IsNotEmpty(ticked);
+            Click(form, "_deleteButton_Click");
+            Assert.AreEqual(rows - ticked.Length, grid.Rows.Count);
+            foreach (DataRowView row in ticked)
+                row.Delete();
         }
 
         public static T Field<T>(object target, string name)
