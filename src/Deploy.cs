@@ -286,14 +286,14 @@ namespace DormeZa
 			_currentTargetName = targetName;	// used during processing of stdout, which comes in asynchronously
 			_keywords["targetpc"] = targetName;
 			// One timestamp feeds both {TimeHack} and the recorded log folder name, keeping them
-			// equal. For example, the Logs column becomes CachePath\LOGS\PC1\file.exe_Mar06@2300.
+			// equal. For example, the Logs column becomes CachePath\Logs\PC1\file.exe_Mar06@2300.
 			string time = DateTime.Now.ToString("MMMdd@HHmm"); // e.g. Mar06@2300
 			_keywords["timehack"] = time;
 			string expandedArgs = ExpandKeywordedString(_invokeArgs);
 			string expandedLogPath = _package.FileName + '_' + time; 
 			for (int tblrow = 0 ; tblrow < _targetsDataSet.Tables[0].Rows.Count ; tblrow++) {
 				if (_targetsDataSet.Tables[0].Rows[tblrow]["ComputerName"].ToString().Equals(targetName, StringComparison.InvariantCultureIgnoreCase)) {
-					_targetsDataSet.Tables[0].Rows[tblrow]["Logs"] = string.Format( @"{0}\LOGS\{1}\{2}",
+					_targetsDataSet.Tables[0].Rows[tblrow]["Logs"] = string.Format( @"{0}\Logs\{1}\{2}",
 							SIM.getConfigItem(_configDataSet, "CachePath"),	targetName, expandedLogPath);
 					break;
 				}
@@ -325,6 +325,7 @@ namespace DormeZa
 			} else {
 				sb1.AppendFormat(" -- Installation reports FAILURE with exit code {1} [0x{1:X8}]{0}", Environment.NewLine, p.ExitCode);
 			}
+			Report(sb1.ToString());
 			return rtn;
 		}
 		#endregion ButtonAndBackWorkerEvents

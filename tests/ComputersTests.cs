@@ -21,12 +21,8 @@ namespace DormeZa.Tests
             string folder = App.Program(_share, "http://127.0.0.1:1", "ACCT01", "OLDPC");
             App.UseProgramFolder(App.Stubs);
             App.SIM.GetField("TARGETS_XML_FILE_NAME").SetValue(null, Path.Combine(folder, "Targets.XML"));
-            object[] args = { null, Path.Combine(folder, "Config.xml") };
-            App.Call(App.SIM, "loadConfigXML", args);
-            _config = (DataSet)args[0];
-            args = new object[] { null, Path.Combine(folder, "Targets.XML") };
-            App.Call(App.SIM, "loadTargetsXML", args);
-            _targets = (DataSet)args[0];
+            _config = App.Load("loadConfigXML", Path.Combine(folder, "Config.xml"));
+            _targets = App.Load("loadTargetsXML", Path.Combine(folder, "Targets.XML"));
             App.Call(App.SIM, "InitLog", _share);
         }
 

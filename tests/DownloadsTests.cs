@@ -23,12 +23,8 @@ namespace DormeZa.Tests
         {
             _share = App.NewFolder("SHARE");
             string folder = App.Program(_share, packageUrl);
-            object[] args = { null, Path.Combine(folder, "Config.xml") };
-            App.Call(App.SIM, "loadConfigXML", args);
-            _config = (DataSet)args[0];
-            args = new object[] { null, Path.Combine(folder, "Packages.xml") };
-            App.Call(App.SIM, "loadPackagesXML", args);
-            _packages = (DataSet)args[0];
+            _config = App.Load("loadConfigXML", Path.Combine(folder, "Config.xml"));
+            _packages = App.Load("loadPackagesXML", Path.Combine(folder, "Packages.xml"));
             if (!checkedOnce)
                 return;
             using (DownloadManager dlm = new DownloadManager(ref _packages, ref _config))

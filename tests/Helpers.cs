@@ -66,6 +66,14 @@ namespace DormeZa.Tests
             return (T)type.GetField(name, All).GetValue(target is Type ? null : target);
         }
 
+        /// <summary>A DataSet read by one of SIM's loaders (loadConfigXML, loadTargetsXML, loadPackagesXML).</summary>
+        public static DataSet Load(string loader, string path)
+        {
+            object[] args = { null, path };
+            Call(SIM, loader, args);
+            return (DataSet)args[0];
+        }
+
         /// <summary>Sets SIM's file names as InitialChecks does for a program in folder.</summary>
         public static void UseProgramFolder(string folder)
         {

@@ -84,10 +84,7 @@ namespace DormeZa.Tests
             string config = Path.Combine(folder, "Config.xml");
             Directory.CreateDirectory(Path.Combine(folder, "SHARE"));
             Environment.CurrentDirectory = folder;
-            DataSet configDS = new DataSet();
-            App.Call(App.SIM, "loadConfigXML", configDS, config);
-            configDS = new DataSet();
-            configDS.ReadXml(config);
+            DataSet configDS = App.Load("loadConfigXML", config);
 
             using (CachePath dialog = new CachePath(ref configDS))
             using (Answers answers = new Answers().On("Please re-enter share path", DialogResult.OK))
@@ -158,19 +155,16 @@ namespace DormeZa.Tests
             string folder = App.NewFolder("bin");
             string config = Path.Combine(folder, "Config.xml");
             File.WriteAllText(config, "<Configuration><broken>");
-            object[] args = { null, config };
-            App.Call(App.SIM, "loadConfigXML", args);
+            DataSet loaded = App.Load("loadConfigXML", config);
             DataSet written = new DataSet();
             written.ReadXml(config);
             Assert.AreEqual("wget.exe;TeleXEQ.exe;SIM.vbs", written.Tables[0].Rows[0]["RequiredPrograms"]);
-            Assert.AreEqual("TeleXEQ", App.Call(App.SIM, "getConfigItem", args[0], "Invoker"));
+            Assert.AreEqual("TeleXEQ", App.Call(App.SIM, "getConfigItem", loaded, "Invoker"));
 
             foreach (string[] loader in new[] { new[] { "loadPackagesXML", "Packages.xml", "UserFriendlyName" },
                                                 new[] { "loadTargetsXML", "Targets.XML", "ComputerName" } })
             {
-                args = new object[] { null, Path.Combine(folder, loader[1]) };
-                App.Call(App.SIM, loader[0], args);
-                DataTable table = ((DataSet)args[0]).Tables[0];
+                DataTable table = App.Load(loader[0], Path.Combine(folder, loader[1])).Tables[0];
                 Assert.IsTrue(File.Exists(Path.Combine(folder, loader[1])), loader[1]);
                 Assert.AreEqual(0, table.Select().Length, loader[1]);
                 Assert.AreEqual(loader[2], table.PrimaryKey.Single().ColumnName);
