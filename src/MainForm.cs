@@ -211,6 +211,10 @@ namespace DormeZa
                     // reuse it.
                     _targetsDataSet.Tables[0].Rows[tableRowIndex]["Logs"] = logPath;
                 }
+                else
+                {
+                    logPath = "";
+                }
             }
 
             if (string.IsNullOrEmpty(logPath))

@@ -43,22 +43,14 @@ namespace DormeZa.Tests
                 .Select(r => r["ComputerName"].ToString()).ToArray();
         }
 
-        /// <summary>
-        /// Types a computer name into a row as the grid commits it, then leaves the row. Mono's
-        /// grid raises CellValueChanged again, without end, for the equal value that the handler
-        /// writes back; .NET's raises it once, as this does with the grid's own wiring taken off.
-        /// </summary>
+        /// <summary>Types a computer name into a row's cell, as a person does.</summary>
         static void Edit(TargetManager tm, int row, string name)
         {
             DataGridView grid = App.Field<DataGridView>(tm, "_targetsDataGridView");
-            DataGridViewCellEventHandler changed = (DataGridViewCellEventHandler)Delegate.CreateDelegate(
-                typeof(DataGridViewCellEventHandler), tm, "_targetsDataGridView_CellValueChanged");
-            grid.CellValueChanged -= changed;
-            DataRowView view = (DataRowView)grid.Rows[row].DataBoundItem;
-            view["ComputerName"] = name;
-            changed(grid, new DataGridViewCellEventArgs(grid.Columns["ComputerName"].Index, row));
-            grid.CellValueChanged += changed;
-            view.EndEdit();
+            grid.CurrentCell = grid.Rows[row].Cells["ComputerName"];
+            grid.BeginEdit(true);
+            grid.EditingControl.Text = name;
+            grid.EndEdit();
         }
 
         [Test]

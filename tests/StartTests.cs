@@ -147,6 +147,8 @@ namespace DormeZa.Tests
             App.UseProgramFolder(App.Stubs);
             Assert.AreEqual("Accounting: 9.5.1; Estimating: none", App.Call(App.SIM, "getSTOversionsOnTarget", "ACCT01"));
             Assert.AreEqual("Accounting: none; Estimating: none", App.Call(App.SIM, "getSTOversionsOnTarget", "ACCT02"));
+            App.UseProgramFolder(App.NewFolder("bin"));
+            Assert.AreEqual("Accounting: none; Estimating: none", App.Call(App.SIM, "getSTOversionsOnTarget", "ACCT01 -x"));
         }
 
         [Test]
