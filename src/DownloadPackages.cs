@@ -34,7 +34,7 @@ namespace DormeZa
 		// setting it in motion upon user clicking OK, reporting on what's happening
 		// and returning DialogResult.OK so if there was a list of packages that
 		// were required but not found, they can be treated now, just as though the
-		// user manually downloaded them into CACHE before running AddPackages
+		// user manually downloaded them into Cache before running AddPackages
 		//
 		public DownloadPackages(/* in */ string PackageWebsite,
 								/* in */ string CachePath,

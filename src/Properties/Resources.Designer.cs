@@ -8,11 +8,6 @@ namespace DormeZa.Properties {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
-        private static global::System.Globalization.CultureInfo resourceCulture;
-        
-        internal Resources() {
-        }
-        
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
@@ -22,21 +17,12 @@ namespace DormeZa.Properties {
             }
         }
         
-        internal static global::System.Globalization.CultureInfo Culture {
-            get {
-                return resourceCulture;
-            }
-            set {
-                resourceCulture = value;
-            }
-        }
-        
         /// <summary>
         ///   Looks up a localized string similar to Downloaded.
         /// </summary>
         internal static string Downloaded {
             get {
-                return ResourceManager.GetString("Downloaded", resourceCulture);
+                return ResourceManager.GetString("Downloaded");
             }
         }
     }
