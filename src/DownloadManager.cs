@@ -9,6 +9,7 @@ using System.ComponentModel;
 using System.Data;
 using Microsoft.Win32;
 using System.Text;
+using System.Threading.Tasks;
 using System.Xml.Serialization;
 
 namespace DormeZa
@@ -203,6 +204,7 @@ namespace DormeZa
                 xmlReader.DtdProcessing = DtdProcessing.Ignore;
                 // Read the packages file
                 dsPackages.ReadXml(xmlReader);
+                xmlReader.Close();
             }
             catch
             {
@@ -210,13 +212,15 @@ namespace DormeZa
                 try
                 {
                     String tempPath = Path.GetTempPath();
-                    // A trailing backslash right before the closing quote would escape that quote
-                    // when the argument string is parsed.
+                    // Path.Combine below puts the separator back before the file name.
                     if (tempPath.Substring(tempPath.Length - 1).Equals("\\"))
                     {
-                        // remove the trailing backslash so we don't mess up the -P switch.
+                        // remove the trailing backslash
                         tempPath = tempPath.Substring(0, tempPath.Length - 1);
                     }
+                    // -O writes the list under its own name, over any earlier copy, so the file
+                    // read below is the one just downloaded.
+                    String tempFile = Path.Combine(tempPath, Path.GetFileName(packagesFile));
                     Process wgetDownloader = new Process();
                     wgetDownloader.StartInfo.UseShellExecute = false;
                     wgetDownloader.StartInfo.RedirectStandardOutput = true;
@@ -224,15 +228,18 @@ namespace DormeZa
                     wgetDownloader.StartInfo.CreateNoWindow = true;
                     wgetDownloader.StartInfo.FileName = "wget.exe";
                     // Quotes in the URL become %22 so they cannot end the quoted argument early.
-                    wgetDownloader.StartInfo.Arguments = "-v --no-proxy \"" + fileToDownload.Replace("\"", "%22") + "\" -P \"" + tempPath + "\"";
+                    wgetDownloader.StartInfo.Arguments = "-v --no-proxy \"" + fileToDownload.Replace("\"", "%22") + "\" -O \"" + tempFile + "\"";
                     StringBuilder sb = new StringBuilder();
                     sb.AppendLine(
                         ">>>>> Could not retrieve " + fileToDownload + " using XmlTextReader(URL), \r\n      attempting wget " + wgetDownloader.StartInfo.Arguments
                         );
                     wgetDownloader.Start();
-                    wgetDownloader.WaitForExit();
+                    // Both pipes are drained while wget runs, stderr on another thread, so wget
+                    // never blocks on a full pipe.
+                    Task<String> wgetErrors = wgetDownloader.StandardError.ReadToEndAsync();
                     sb.Append(wgetDownloader.StandardOutput.ReadToEnd());
-                    sb.Append(wgetDownloader.StandardError.ReadToEnd());
+                    sb.Append(wgetErrors.Result);
+                    wgetDownloader.WaitForExit();
                     // The log is written before the exit code throws, so failed attempts are
                     // logged too.
                     if (wgetDownloader.ExitCode != 0)
@@ -244,9 +251,10 @@ namespace DormeZa
                         // restores the cursor.
                         throw new Exception("Cannot get Packages.XML");
                     }
-                    xmlReader = new XmlTextReader(Path.Combine(tempPath, "Packages.xml"));
+                    xmlReader = new XmlTextReader(tempFile);
                     xmlReader.DtdProcessing = DtdProcessing.Ignore;
                     dsPackages.ReadXml(xmlReader);
+                    xmlReader.Close();
                 }
                 catch
                 {
