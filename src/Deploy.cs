@@ -326,6 +326,7 @@ namespace DormeZa
 				sb1.AppendFormat(" -- Installation reports FAILURE with exit code {1} [0x{1:X8}]{0}", Environment.NewLine, p.ExitCode);
 			}
 			Report(sb1.ToString());
+			p.Close();
 			return rtn;
 		}
 		#endregion ButtonAndBackWorkerEvents
@@ -366,6 +367,13 @@ namespace DormeZa
 		{
 			// Runs on calling thread
 			StringBuilder sb = new StringBuilder();
+			if (null != e.Error) {
+				// DoWork stopped at this exception: the computer being installed and those still
+				// stacked are counted as failed.
+				sb.AppendFormat("Installation on {1} FAILED: {2}{0}", Environment.NewLine, _currentTargetName, e.Error.Message);
+				_nFailedInstallations += 1 + _targets.Count;
+				_targets.Clear();
+			}
 			sb.AppendLine();
 			sb.AppendLine(" =========== ");
 			if (0 < _nSuccessfulInstallations) {

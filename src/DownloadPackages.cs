@@ -196,6 +196,7 @@ namespace DormeZa
 			pr.WaitForExit();
 
 			int exitValue = pr.ExitCode;
+			pr.Close();
 
 			var workingFile    = string.Format("{0}\\Cache\\{1}", _CachePath, pkgName);
 			// When Cache already holds the package, wget saves the new copy with a ".1" suffix;
@@ -282,6 +283,14 @@ namespace DormeZa
 		{
 			// This runs on the UI thread, so controls are used directly.
 			_wgetDetails.AppendText(Environment.NewLine);
+
+			// DoWork stopped at this exception: the package being downloaded and those after it
+			// are counted as failed.
+			if (null != e.Error)
+			{
+				Report(e.Error.Message);
+				nFailedDownloads = (uint)_PackageNames.Count - nSuccessfulDownloads;
+			}
 
 			if (0 < nSuccessfulDownloads)
 				Report(string.Format("{0} file{1} downloaded successfully.\r\n", nSuccessfulDownloads, (1 == nSuccessfulDownloads) ? "" : "s"));
