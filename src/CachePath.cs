@@ -50,8 +50,9 @@ namespace DormeZa
 			// test writibility
 			try {
 				// The path counts as writable only if a probe file can be both created and
-				// deleted; an exception from either step gives "Path is not writable".
-				string t = Path.Combine(sCachePath,"Test.txt");
+				// deleted; an exception from either step gives "Path is not writable". Its name is
+				// new each time, so no file of the user's is overwritten.
+				string t = Path.Combine(sCachePath,"Test" + Guid.NewGuid().ToString("N") + ".txt");
 				FileStream OFile=File.Create(t);
 				OFile.Close();
 				File.Delete(t);

@@ -124,7 +124,6 @@ namespace DormeZa
                     // Rows are visited last to first and pushed, so the first grid row ends on top
                     // of the stack and pops come out in display order.
                     selectedTargets.Push(_targetsDataGridView.Rows[i].Cells[ComputerName.Name].Value.ToString());
-                    _targetsDataGridView.Rows[i].Cells[Selected.Name].Value = "false";
                 }
             }
 
@@ -154,8 +153,15 @@ namespace DormeZa
             }
 
 
-            // Selections were just cleared, so the toggle button is reset to offer "Select All"
-            // again.
+            // Selections are cleared only once the install goes ahead, so a refused Install keeps
+            // them; the toggle button is then reset to offer "Select All" again.
+            foreach (DataGridViewRow row in _targetsDataGridView.Rows)
+            {
+                if (0 == String.Compare(row.Cells[Selected.Name].Value.ToString(), "true", true))
+                {
+                    row.Cells[Selected.Name].Value = "false";
+                }
+            }
             ALLbutton.Text = "Select All";
             // Shown modeless so the main form stays usable while the deployment runs.
             Deploy deploy = new Deploy((Package)_selectedPackage.SelectedItem, SIM.getConfigItem(_configDataSet, "CachePath"), ref selectedTargets, ref _targetsDataSet, ref _configDataSet);
@@ -328,6 +334,7 @@ Allow 3-5 minutes for the selected workstations to reboot.
                         // Each shutdown call is awaited on the UI thread, so computers are handled
                         // one at a time while the wait cursor shows.
                         process.WaitForExit();
+                        process.Close();
                     }
                 }
             }

@@ -352,6 +352,9 @@ namespace DormeZa {
             catch { // "abcd" was not accepted (..already), as a machine name
                 return false;
             }
+            finally {
+                ping.Dispose();
+            }
         }
 
 

@@ -136,6 +136,7 @@ namespace DormeZa
 
                 Cursor.Current = Cursors.Default;
             }
+            sn.Dispose();
 
             this._scanNetworkButton.Text = "Scan for Computers";
             this._scanNetworkButton.UseVisualStyleBackColor = true;
