@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Specialized;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Windows.Forms;
 using NUnit.Framework;
 
@@ -86,6 +88,38 @@ namespace DormeZa.Tests
             CollectionAssert.AreEqual(SitePackages, Names(saved.Tables[0]));
         }
 
+        /// <summary>A proxy that refuses every request, so the direct read of the list fails.</summary>
+        class RefusingProxy : IWebProxy
+        {
+            public ICredentials Credentials { get; set; }
+            public Uri GetProxy(Uri destination) { return new Uri("http://127.0.0.1:1"); }
+            public bool IsBypassed(Uri host) { return false; }
+        }
+
+        [Test]
+        public void CheckForNewDownloadsFallsBackToWgetOverAnEarlierCopy()
+        {
+            Start("http://127.0.0.1:8765");
+            string earlier = Path.Combine(Path.GetTempPath(), "packages.xml");
+            File.WriteAllText(earlier, "<Packages><Package><UserFriendlyName>Stale</UserFriendlyName></Package></Packages>");
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new RefusingProxy();
+            try
+            {
+                using (DownloadManager dlm = new DownloadManager(ref _packages, ref _config))
+                using (new Answers().On("New Downloads List Unavailable", DialogResult.OK))
+                {
+                    App.Click(dlm, "_readNewPackageListButton_Click");
+                    CollectionAssert.AreEqual(SitePackages, Names(WorkingCopy(dlm)));
+                }
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+                File.Delete(earlier);
+            }
+        }
+
         [Test]
         public void DownloadFetchesTickedPackagesIntoCacheAndDropsShortOnes()
         {
@@ -121,6 +155,29 @@ namespace DormeZa.Tests
                 Assert.IsFalse(File.Exists(Path.Combine(_share, "Cache/ACCTFIX.EXE")));
                 Assert.AreEqual("Downloaded", table.Rows.Find("Accounting 9.5.1 Update")["Cached"]);
                 Assert.AreEqual("", table.Rows.Find("Accounting 9.5.1 Hotfix")["Cached"]);
+            }
+        }
+
+        [Test]
+        public void DownloadWithoutWgetCountsEveryPackageFailed()
+        {
+            Start(Path.Combine(App.Stubs, "updates"));
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", "/usr/bin:/bin");
+            try
+            {
+                using (DownloadPackages download = new DownloadPackages("http://127.0.0.1:8765", _share, new StringCollection { "ACCT951.EXE", "EST952.EXE" }))
+                {
+                    download.Show();
+                    App.Click(download, "_okButton_Click");
+                    Button ok = App.Field<Button>(download, "_okButton");
+                    App.Pump(() => ok.Enabled);
+                    StringAssert.Contains("2 files FAILED TO DOWNLOAD!", App.Field<TextBox>(download, "_wgetDetails").Text);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
             }
         }
 

@@ -69,7 +69,7 @@ namespace DormeZa.Tests
         }
 
         [Test]
-        public void UnreachableComputerAndMissingPackageEachFail()
+        public void UnreachableComputerMissingPackageAndMissingInvokerEachFail()
         {
             string report = Install("MISSING.EXE", "ACCT02", "ACCT01");
 
@@ -79,6 +79,11 @@ namespace DormeZa.Tests
             StringAssert.Contains(" -- Installation reports FAILURE with exit code 2 [0x00000002]", report);
             StringAssert.Contains("   2 installations FAILED.", report);
             StringAssert.DoesNotContain("succeeded", report);
+
+            _config.Tables[0].Rows[0]["Invoker"] = "NoSuchInvoker";
+            report = Install("ACCT951.EXE", "ACCT01", "EST01");
+            StringAssert.Contains("Installation on ACCT01 FAILED: ", report);
+            StringAssert.Contains("   2 installations FAILED.", report);
         }
 
         [Test]
