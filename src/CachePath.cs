@@ -18,7 +18,7 @@ namespace DormeZa
 		/// Required designer variable.
 		/// </summary>
 		private readonly System.ComponentModel.IContainer components;
-		private object _CachePath_copy_configDataSet; 
+		private readonly DataSet _configDataSet;
 		
 		/// <summary>
 		/// When the stored path already passes vetCachePath, the controls are never built and the
@@ -28,7 +28,7 @@ namespace DormeZa
 		public CachePath(ref DataSet configDataSet)
 		{
 			string testPath = SIM.getConfigItem(configDataSet, "CachePath");
-			_CachePath_copy_configDataSet = configDataSet;
+			_configDataSet = configDataSet;
 			string whyNot = "";
 			if (!vetCachePath(testPath, ref whyNot)) {
 				InitializeComponent();
@@ -72,8 +72,8 @@ namespace DormeZa
 			SharePath.Text=SharePath.Text.Trim().ToUpper();
 			// The trimmed upper-case text is both what gets tested and what gets saved.
 			if (vetCachePath(SharePath.Text, ref whyNot)) {
-				((DataSet)this._CachePath_copy_configDataSet).Tables[0].Rows[0]["CachePath"] = SharePath.Text;
-				((DataSet)this._CachePath_copy_configDataSet).WriteXml(SIM.CONFIG_XML_FILE_NAME);
+				this._configDataSet.Tables[0].Rows[0]["CachePath"] = SharePath.Text;
+				this._configDataSet.WriteXml(SIM.CONFIG_XML_FILE_NAME);
 				this.Close();
 				DialogResult=DialogResult.OK;
 				return;
@@ -88,8 +88,8 @@ namespace DormeZa
 		/// </summary>
 		private void Cancel_Button_Click(object sender, System.EventArgs e)
 		{
-			((DataSet)this._CachePath_copy_configDataSet).Tables[0].Rows[0]["CachePath"] = "";
-			((DataSet)this._CachePath_copy_configDataSet).WriteXml(SIM.CONFIG_XML_FILE_NAME);
+			this._configDataSet.Tables[0].Rows[0]["CachePath"] = "";
+			this._configDataSet.WriteXml(SIM.CONFIG_XML_FILE_NAME);
 			this.Close();
 			DialogResult=DialogResult.Cancel;
 		}
