@@ -29,9 +29,9 @@ namespace DormeZa
         private System.Windows.Forms.Button _downloadButton;
         private System.Windows.Forms.Button _deleteButton;
 
-        private readonly DataSet _packageManagerWorkingCopy_configDataSet;
+        private readonly DataSet _workingConfigDataSet;
         private readonly DataSet _configDataSet;
-        private readonly DataSet _packageManagerWorkingCopy_packagesDataSet;
+        private readonly DataSet _workingPackagesDataSet;
         private readonly DataSet _packagesDataSet;
 
         private ToolTip downloadManager_toolTip;
@@ -56,11 +56,11 @@ namespace DormeZa
             _packagesDataSet = packagesDataSet;
             // The grid edits these copies, never the caller's DataSets, so Cancel drops every
             // change just by closing the dialog.
-            _packageManagerWorkingCopy_packagesDataSet = packagesDataSet.Copy();
+            _workingPackagesDataSet = packagesDataSet.Copy();
             _configDataSet = configDataSet;
-            _packageManagerWorkingCopy_configDataSet = configDataSet.Copy();
+            _workingConfigDataSet = configDataSet.Copy();
 
-            _packagesDataGridView.DataSource = _packageManagerWorkingCopy_packagesDataSet.Tables[0];
+            _packagesDataGridView.DataSource = _workingPackagesDataSet.Tables[0];
 
             _packagesDataGridView.CellValueChanged += new DataGridViewCellEventHandler(_packagesDataGridView_CellValueChanged);
             _packagesDataGridView.UserDeletingRow += new DataGridViewRowCancelEventHandler(_packagesDataGridView_UserDeletingRow);
@@ -135,7 +135,7 @@ namespace DormeZa
                 // reference, so the caller sees the saved list; the file is only written when an
                 // edit marked the list saveable.
                 _packagesDataSet.Clear();
-                _packagesDataSet.Merge(_packageManagerWorkingCopy_packagesDataSet);
+                _packagesDataSet.Merge(_workingPackagesDataSet);
                 _packagesDataSet.WriteXml(SIM.PACKAGES_XML_FILE_NAME);
             }
             DialogResult = DialogResult.OK;
@@ -146,14 +146,14 @@ namespace DormeZa
         private void RefreshCacheStatus()
         {
             String cachePath
-                = Path.Combine(SIM.getConfigItem(_packageManagerWorkingCopy_configDataSet, "CachePath"), "Cache");
-            for (int i = 0; i < _packageManagerWorkingCopy_packagesDataSet.Tables[0].Rows.Count; i++)
+                = Path.Combine(SIM.getConfigItem(_workingConfigDataSet, "CachePath"), "Cache");
+            for (int i = 0; i < _workingPackagesDataSet.Tables[0].Rows.Count; i++)
             {
                 String sourceFile
-                    = Path.Combine(cachePath, _packageManagerWorkingCopy_packagesDataSet.Tables[0].Rows[i]["FileName"].ToString());
+                    = Path.Combine(cachePath, _workingPackagesDataSet.Tables[0].Rows[i]["FileName"].ToString());
                 // Status shows Downloaded only for files inside the cache folder that exist;
                 // otherwise it is empty.
-                _packageManagerWorkingCopy_packagesDataSet.Tables[0].Rows[i]["Cached"]
+                _workingPackagesDataSet.Tables[0].Rows[i]["Cached"]
                     = (_isInsideFolder(cachePath, sourceFile) && System.IO.File.Exists(sourceFile)) ? Properties.Resources.Downloaded : "";
             }
         }
@@ -187,7 +187,7 @@ namespace DormeZa
             Cursor.Current = Cursors.WaitCursor;
 
             // Taken before the merge for the count comparison below.
-            int originalPackageCount = _packageManagerWorkingCopy_packagesDataSet.Tables[0].Rows.Count;
+            int originalPackageCount = _workingPackagesDataSet.Tables[0].Rows.Count;
             // Get latest download packages list
             String updateServerURL
                  = SIM.getConfigItem(_configDataSet, "PackageURL", "http://updates.example/SoftwareAlerts");
@@ -271,11 +271,11 @@ namespace DormeZa
             dcPrimaryKey[0] = dsPackages.Tables[0].Columns["UserFriendlyName"];
             dsPackages.Tables[0].PrimaryKey = dcPrimaryKey;
 
-            _packageManagerWorkingCopy_packagesDataSet.Merge(dsPackages);
+            _workingPackagesDataSet.Merge(dsPackages);
 
             // If number of rows in data table hasn't changed, no merged rows were added.
             // Let the user know there aren't any new ones available.
-            if (_packageManagerWorkingCopy_packagesDataSet.Tables[0].Rows.Count == originalPackageCount)
+            if (_workingPackagesDataSet.Tables[0].Rows.Count == originalPackageCount)
             {
                 MessageBox.Show("No new downloads found.", "Downloads Status",
                     MessageBoxButtons.OK);
@@ -296,7 +296,7 @@ namespace DormeZa
             String updateServerURL
                 = SIM.getConfigItem(_configDataSet, "PackageURL", "http://updates.example/SoftwareAlerts");
             String cachePath
-                = SIM.getConfigItem(_packageManagerWorkingCopy_configDataSet, "CachePath");
+                = SIM.getConfigItem(_workingConfigDataSet, "CachePath");
             String cacheFolder = Path.Combine(cachePath, "Cache");
 
             StringCollection downloadThese = new StringCollection();
@@ -338,14 +338,14 @@ namespace DormeZa
 
         private void _refreshLocalStatusColumn()
         {
-            String cachePath = Path.Combine(SIM.getConfigItem(_packageManagerWorkingCopy_configDataSet,
+            String cachePath = Path.Combine(SIM.getConfigItem(_workingConfigDataSet,
                 "CachePath"), "Cache");
 
-            for (int i = 0; i < _packageManagerWorkingCopy_packagesDataSet.Tables[0].Rows.Count; i++)
+            for (int i = 0; i < _workingPackagesDataSet.Tables[0].Rows.Count; i++)
             {
-                String sourceFile = _packageManagerWorkingCopy_packagesDataSet.Tables[0].Rows[i]["FileName"].ToString();
+                String sourceFile = _workingPackagesDataSet.Tables[0].Rows[i]["FileName"].ToString();
                 // Same rule as RefreshCacheStatus, with the path checked before File.Exists.
-                _packageManagerWorkingCopy_packagesDataSet.Tables[0].Rows[i]["Cached"]
+                _workingPackagesDataSet.Tables[0].Rows[i]["Cached"]
                     = (_isInsideFolder(cachePath, sourceFile) && System.IO.File.Exists(Path.Combine(cachePath, sourceFile))) ? Properties.Resources.Downloaded : "";
             }
         }

@@ -19,7 +19,7 @@ namespace DormeZa
         private Button _okButton;
         private IContainer components;
         private Button _scanNetworkButton;
-        private readonly DataSet _targetManagerWorkingCopy_targetsDataSet;
+        private readonly DataSet _workingTargetsDataSet;
         private readonly DataSet _targetsDataSet;
         private DataSet _configDataSet;
         private Button _deleteButton;
@@ -41,9 +41,9 @@ namespace DormeZa
             this._configDataSet = configDataSet;
 
             // Working on a copy lets Cancel drop every edit without touching the caller's data.
-            this._targetManagerWorkingCopy_targetsDataSet = targetsDataSet.Copy();
+            this._workingTargetsDataSet = targetsDataSet.Copy();
 
-            this._targetsDataGridView.DataSource = this._targetManagerWorkingCopy_targetsDataSet.Tables[0];
+            this._targetsDataGridView.DataSource = this._workingTargetsDataSet.Tables[0];
 
             this._targetsDataGridView.CellValueChanged += new DataGridViewCellEventHandler(this._targetsDataGridView_CellValueChanged);
 
@@ -129,7 +129,7 @@ namespace DormeZa
                 // A null result merges nothing and leaves the save state unchanged.
                 if (null != workstationsDataSet)
                 {
-                    this._targetManagerWorkingCopy_targetsDataSet.Merge(workstationsDataSet);
+                    this._workingTargetsDataSet.Merge(workstationsDataSet);
 
                     _markSaveable();
                 }
@@ -155,37 +155,37 @@ namespace DormeZa
             {
                 // Clean up data before merging:
 
-                for (int i = 0; i < this._targetManagerWorkingCopy_targetsDataSet.Tables[0].Rows.Count; i++)
+                for (int i = 0; i < this._workingTargetsDataSet.Tables[0].Rows.Count; i++)
                 {
                     // DBNull cells are given defaults before the merge. The "false" string matches
                     // the Selected column's FalseValue.
-                    if (System.DBNull.Value == this._targetManagerWorkingCopy_targetsDataSet.Tables[0].Rows[i]["Selected"])
+                    if (System.DBNull.Value == this._workingTargetsDataSet.Tables[0].Rows[i]["Selected"])
                     {
-                        this._targetManagerWorkingCopy_targetsDataSet.Tables[0].Rows[i]["Selected"] = "false";
+                        this._workingTargetsDataSet.Tables[0].Rows[i]["Selected"] = "false";
                     }
 
-                    if (System.DBNull.Value == this._targetManagerWorkingCopy_targetsDataSet.Tables[0].Rows[i]["Logs"])
+                    if (System.DBNull.Value == this._workingTargetsDataSet.Tables[0].Rows[i]["Logs"])
                     {
-                        this._targetManagerWorkingCopy_targetsDataSet.Tables[0].Rows[i]["Logs"] = "";
+                        this._workingTargetsDataSet.Tables[0].Rows[i]["Logs"] = "";
                     }
 
-                    if (System.DBNull.Value == this._targetManagerWorkingCopy_targetsDataSet.Tables[0].Rows[i]["ComputerName"])
+                    if (System.DBNull.Value == this._workingTargetsDataSet.Tables[0].Rows[i]["ComputerName"])
                     {
-                        this._targetManagerWorkingCopy_targetsDataSet.Tables[0].Rows[i]["ComputerName"] = "";
+                        this._workingTargetsDataSet.Tables[0].Rows[i]["ComputerName"] = "";
                     }
                     else
                     {
-                        this._targetManagerWorkingCopy_targetsDataSet.Tables[0].Rows[i]["ComputerName"] = this._targetManagerWorkingCopy_targetsDataSet.Tables[0].Rows[i]["ComputerName"].ToString().ToUpper();
+                        this._workingTargetsDataSet.Tables[0].Rows[i]["ComputerName"] = this._workingTargetsDataSet.Tables[0].Rows[i]["ComputerName"].ToString().ToUpper();
                     }
 
-                    if (System.DBNull.Value == this._targetManagerWorkingCopy_targetsDataSet.Tables[0].Rows[i]["AccountingVersion"])
+                    if (System.DBNull.Value == this._workingTargetsDataSet.Tables[0].Rows[i]["AccountingVersion"])
                     {
-                        this._targetManagerWorkingCopy_targetsDataSet.Tables[0].Rows[i]["AccountingVersion"] = "";
+                        this._workingTargetsDataSet.Tables[0].Rows[i]["AccountingVersion"] = "";
                     }
 
-                    if (System.DBNull.Value == this._targetManagerWorkingCopy_targetsDataSet.Tables[0].Rows[i]["EstimatingVersion"])
+                    if (System.DBNull.Value == this._workingTargetsDataSet.Tables[0].Rows[i]["EstimatingVersion"])
                     {
-                        this._targetManagerWorkingCopy_targetsDataSet.Tables[0].Rows[i]["EstimatingVersion"] = "";
+                        this._workingTargetsDataSet.Tables[0].Rows[i]["EstimatingVersion"] = "";
                     }
                 }
 
@@ -193,7 +193,7 @@ namespace DormeZa
                 // caller's reference sees the new list.
                 this._targetsDataSet.Clear();
 
-                this._targetsDataSet.Merge(this._targetManagerWorkingCopy_targetsDataSet);
+                this._targetsDataSet.Merge(this._workingTargetsDataSet);
 
                 // The targets file is rewritten only on OK with changes.
                 this._targetsDataSet.WriteXml(SIM.TARGETS_XML_FILE_NAME);

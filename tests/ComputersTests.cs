@@ -71,7 +71,7 @@ namespace DormeZa.Tests
             {
                 tm.Show();
                 DataGridView grid = App.Field<DataGridView>(tm, "_targetsDataGridView");
-                DataTable table = App.Field<DataSet>(tm, "_targetManagerWorkingCopy_targetsDataSet").Tables[0];
+                DataTable table = App.Field<DataSet>(tm, "_workingTargetsDataSet").Tables[0];
                 Edit(tm, 0, "acct09");
                 Assert.AreEqual("ACCT09", table.Rows[0]["ComputerName"]);
                 table.Rows.Find("OLDPC")["Selected"] = "true";
@@ -103,7 +103,7 @@ namespace DormeZa.Tests
                 tm.Show();
                 App.Click(tm, "_scanNetworkButton_Click");
                 Assert.AreEqual(4, answers.Seen.Count);
-                DataTable table = App.Field<DataSet>(tm, "_targetManagerWorkingCopy_targetsDataSet").Tables[0];
+                DataTable table = App.Field<DataSet>(tm, "_workingTargetsDataSet").Tables[0];
                 CollectionAssert.AreEquivalent(new[] { "ACCT01", "OLDPC", "EST01" }, Names(table));
                 Assert.AreEqual("9.5.1", table.Rows.Find("ACCT01")["AccountingVersion"]);
                 Assert.AreEqual("9.5.2", table.Rows.Find("EST01")["EstimatingVersion"]);

@@ -38,7 +38,7 @@ namespace DormeZa.Tests
 
         static DataTable WorkingCopy(DownloadManager dlm)
         {
-            return App.Field<DataSet>(dlm, "_packageManagerWorkingCopy_packagesDataSet").Tables[0];
+            return App.Field<DataSet>(dlm, "_workingPackagesDataSet").Tables[0];
         }
 
         static string[] Names(DataTable table)
