@@ -56,9 +56,9 @@ namespace DormeZa
         {
             this._markSaveable();
 
-            // Index 2 is ComputerName's position in the Columns collection. Reordering the columns
-            // on screen changes DisplayIndex, not this index.
-            if (2 == e.ColumnIndex) //if ComputerName cell is modified...
+            // Index is the column's position in the Columns collection. Reordering the columns on
+            // screen changes DisplayIndex, not Index.
+            if (this.ComputerName.Index == e.ColumnIndex) //if ComputerName cell is modified...
             {
                 // convert user data to uppercase
                 this._targetsDataGridView.Rows[e.RowIndex].Cells[this.ComputerName.Name].Value = this._targetsDataGridView.Rows[e.RowIndex].Cells[this.ComputerName.Name].Value.ToString().ToUpper();
