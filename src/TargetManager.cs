@@ -211,17 +211,17 @@ namespace DormeZa
         {
             // Rows are collected first because removing them while enumerating Rows would change
             // the collection during the loop.
-            LinkedList<DataGridViewRow> dataGridViewRow = new LinkedList<DataGridViewRow>();
+            LinkedList<DataGridViewRow> toBeDeleted = new LinkedList<DataGridViewRow>();
 
             foreach (DataGridViewRow dgr in this._targetsDataGridView.Rows)
             {
                 if (false == SIM.isNull_EmptyString_or_False(dgr.Cells["Selected"].Value))
                 {
-                    dataGridViewRow.AddLast(dgr);
+                    toBeDeleted.AddLast(dgr);
                 }
             }
 
-            foreach (DataGridViewRow dgr in dataGridViewRow)
+            foreach (DataGridViewRow dgr in toBeDeleted)
             {
                 this._targetsDataGridView.Rows.Remove(dgr);
             }
