@@ -253,9 +253,7 @@ namespace DormeZa
 
 			//---
 
-			var report = string.Format(" ====== Download {0}\r\n", 0 == exitValue ? "successful." : "FAILED!");
-
-			Report(report);
+			Report(string.Format(" ====== Download {0}\r\n", 0 == exitValue ? "successful." : "FAILED!"));
 
 			return (0 == exitValue);
 		}
@@ -296,7 +294,7 @@ namespace DormeZa
 				Report(string.Format("{0} file{1} downloaded successfully.\r\n", nSuccessfulDownloads, (1 == nSuccessfulDownloads) ? "" : "s"));
 
 			if (0 < nFailedDownloads)
-				Report(string.Format(string.Format("{0} file{1} FAILED TO DOWNLOAD!\r\n", nFailedDownloads, (1 == nFailedDownloads) ? "" : "s")));
+				Report(string.Format("{0} file{1} FAILED TO DOWNLOAD!\r\n", nFailedDownloads, (1 == nFailedDownloads) ? "" : "s"));
 
 			//---
 

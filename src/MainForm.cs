@@ -324,7 +324,7 @@ Allow 3-5 minutes for the selected workstations to reboot.
                         row.Cells[AccountingVersion.Name].Value = row.Cells[EstimatingVersion.Name].Value = " (restarting)";
                         var process = new System.Diagnostics.Process();
                         process.StartInfo.UseShellExecute = false;
-                        process.StartInfo.FileName = String.Format(@"shutdown");
+                        process.StartInfo.FileName = "shutdown";
                         // -f forces applications closed, -r restarts, -t 120 gives the two-minute
                         // warning promised in the dialog, -c is the message users see, and -m
                         // names the remote computer.
