@@ -24,8 +24,7 @@ namespace DormeZa {
 			List<string> lsComputers = new List<string>();
 
 		// Start Net.exe and redirect the std output stream
-			Process p;
-			p = new Process();
+			Process p = new Process();
 			p.StartInfo.UseShellExecute = false;
 			p.StartInfo.RedirectStandardOutput = true;
 			p.StartInfo.FileName = @"Net.exe";
@@ -101,7 +100,7 @@ namespace DormeZa {
 					if (strVersions.Equals("Accounting: none; Estimating: none", StringComparison.InvariantCultureIgnoreCase)) {
 						for (int targetCount = 0; targetCount < targetsDGV.RowCount; targetCount++) {
 							if (targetsDGV.Rows[targetCount].Cells["ComputerName"].Value != null &&
-								targetsDGV.Rows[targetCount].Cells["ComputerName"].Value.ToString().Equals((string)strCN, StringComparison.InvariantCultureIgnoreCase)) {
+								targetsDGV.Rows[targetCount].Cells["ComputerName"].Value.ToString().Equals(strCN, StringComparison.InvariantCultureIgnoreCase)) {
 								targetsDGV.Rows[targetCount].Cells["AccountingVersion"].Value = SIM.SpecificVersion(strVersions, "ACCOUNTING");
 								targetsDGV.Rows[targetCount].Cells["EstimatingVersion"].Value = SIM.SpecificVersion(strVersions, "ESTIMATING");
 								break;
@@ -115,11 +114,11 @@ namespace DormeZa {
 						dr["ComputerName"] = strCN;
 						dr["AccountingVersion"] = SIM.SpecificVersion(strVersions, "ACCOUNTING");
 						dr["EstimatingVersion"] = SIM.SpecificVersion(strVersions, "ESTIMATING");
-						string strCachePath = Path.Combine(SIM.getConfigItem(_configDS, "CachePath"), "Logs");
-							   strCachePath = Path.Combine(strCachePath, strCN.ToUpper());
+						string strLogsPath = Path.Combine(SIM.getConfigItem(_configDS, "CachePath"), "Logs");
+							   strLogsPath = Path.Combine(strLogsPath, strCN.ToUpper());
 						// Logs holds the per-computer folder under CachePath\Logs only when it
 						// exists, otherwise an empty string.
-						dr["Logs"] = Directory.Exists(strCachePath) ? strCachePath : "";
+						dr["Logs"] = Directory.Exists(strLogsPath) ? strLogsPath : "";
 						dtWorkstations.Rows.Add(dr);
 						SIM.LogEntry(String.Format("{0}: {1}", strCN, strVersions));
 					}
